@@ -1,0 +1,3 @@
+namespace Ixtetor.Galralin.ApiKeyAuthorization.Core.ApiKeys;
+
+public class ApiKeyInfo;

@@ -1,0 +1,3 @@
+namespace Ixtetor.Galralin.ApiKeyAuthorization.Localization;
+
+public class ApiKeyAuthorizationResource;
