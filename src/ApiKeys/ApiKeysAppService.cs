@@ -61,7 +61,7 @@ public class ApiKeysAppService : CrudAppService<
     {
         var entity = await Repository.FindAsync(id);
         // The entity is loaded first because the cache is keyed by the key string, not the id.
-        await _distributedCache.RemoveAsync(entity.Key);
+        if (entity != null) await _distributedCache.RemoveAsync(entity.Key);
         await base.DeleteAsync(id);
     }
 }

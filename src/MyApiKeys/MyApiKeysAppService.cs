@@ -54,12 +54,13 @@ public class MyApiKeysAppService : ApplicationService, IMyApiKeysAppService
 
     public virtual async Task<MyApiKeyDto> GetAsync(Guid id)
     {
-        return ObjectMapper.Map<MyApiKey, MyApiKeyDto>(await _myApiKeyRepository.GetAsync(id));
+        return ObjectMapper.Map<MyApiKey, MyApiKeyDto>(CheckOwner(await _myApiKeyRepository.GetAsync(id)));
     }
 
     [Authorize("ApiKeyAuthorization.MyApiKeys.Delete")]
     public virtual async Task DeleteAsync(Guid id)
     {
+        CheckOwner(await _myApiKeyRepository.FindAsync(id));
         await _myApiKeyRepository.DeleteAsync(id);
     }
 
@@ -79,6 +80,7 @@ public class MyApiKeysAppService : ApplicationService, IMyApiKeysAppService
     public virtual async Task<MyApiKeyDto> UpdateAsync(Guid id, MyApiKeyUpdateDto input)
 
     {
+        CheckOwner(await _myApiKeyRepository.GetAsync(id));
         var myApiKey = await _myApiKeyManager.UpdateAsync(
             id, input.Name, input.Active, input.ExpireAt, input.ConcurrencyStamp
         );
@@ -120,5 +122,15 @@ public class MyApiKeysAppService : ApplicationService, IMyApiKeysAppService
         {
             Token = token
         };
+    }
+
+    private MyApiKey CheckOwner(MyApiKey myApiKey)
+    {
+        if (myApiKey != null && myApiKey.UserId != CurrentUser.GetId())
+        {
+            throw new GalralinAuthorizationException("Not the current user's API key: " + myApiKey.Id);
+        }
+
+        return myApiKey;
     }
 }
